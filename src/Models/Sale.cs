@@ -10,6 +10,7 @@ namespace snaps_bk.Models
         public string? InvoiceNumber { get; set; }
         public string CustomerName { get; set; }
         public string CustomerPhone { get; set; }
+        public DateTime? Date { get; set; }
         public DateTime CreatedAt { get; set; }
         public string Status { get; set; }
         public decimal TotalAmount { get; set; }
