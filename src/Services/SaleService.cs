@@ -144,7 +144,12 @@ namespace snaps_bk.Services
                         Date = @Date, Status = @Status, TotalAmount = @TotalAmount WHERE Id = @Id AND UserId = @UserId", sale);
 
             // Items are replaced, not merged: all old rows are deleted and the posted list is
-            // inserted with new ids, so a null Items list throws after the delete.
+            // inserted with new ids; a null Items list leaves the old rows as they are.
+            if (sale.Items == null)
+            {
+                return;
+            }
+
             await _db.ExecuteAsync(
                 @"DELETE FROM SaleItems WHERE SaleId = @SaleId", new { SaleId = sale.Id });
 

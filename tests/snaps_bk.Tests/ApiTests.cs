@@ -107,6 +107,8 @@ namespace snaps_bk.Tests
             sale.Items = [Item(5, 1m, "Pad")];
 
             Assert.Equal(NoContent, (await _client.PutAsJsonAsync($"/api/sales/{id}", sale)).StatusCode);
+            sale.Items = null;
+            Assert.Equal(NoContent, (await _client.PutAsJsonAsync($"/api/sales/{id}", sale)).StatusCode);
             sale.UserId = Guid.NewGuid();
             sale.CustomerName = "Eve";
             await _client.PutAsJsonAsync($"/api/sales/{id}", sale);
