@@ -61,7 +61,7 @@ namespace snaps_bk.Services
                 sale.Items = items.ToList();
                 // The lookup is by settings Id taken from the sale's CompanyId, not by UserId; if
                 // no row matches, Company is null.
-                sale.Company=await _db.QueryFirstOrDefaultAsync<UserSettings>(@"SELECT * FROM settings WHERE Id = @Id", new { Id = sale.CompanyId }); ;
+                sale.Company=await _db.QueryFirstOrDefaultAsync<UserSettings>(@"SELECT * FROM settings WHERE Id = @Id", new { Id = sale.CompanyId });
             }
 
             return sale;
@@ -81,7 +81,7 @@ namespace snaps_bk.Services
             parameters.Add("p_status", sale.Status);
             parameters.Add("p_totalAmount", sale.TotalAmount);
 
-            string invoice = await _db.ExecuteScalarAsync<string>(
+            await _db.ExecuteScalarAsync<string>(
                 "sp_CreateSaleWithInvoiceUniquePerUser",
                 parameters,
                 commandType: CommandType.StoredProcedure
@@ -118,7 +118,7 @@ namespace snaps_bk.Services
             parameters.Add("p_totalAmount", sale.TotalAmount);
             parameters.Add("p_items_json", itemsJson);
 
-            string invoice = await _db.ExecuteScalarAsync<string>(
+            await _db.ExecuteScalarAsync<string>(
                 "sp_AddSaleWithItems",
                 parameters,
                 commandType: CommandType.StoredProcedure
@@ -177,8 +177,7 @@ namespace snaps_bk.Services
         {
             string sql = @"UPDATE Sales SET Status = 'Paid' WHERE Id = @SaleId AND UserId = @UserId";
             // Returns the affected row count; zero means no sale with that id for this user.
-            var result = await _db.ExecuteAsync(sql, new { SaleId = saleId, UserId = userId });
-            return result;
+            return await _db.ExecuteAsync(sql, new { SaleId = saleId, UserId = userId });
         }
 
 

@@ -26,8 +26,7 @@ namespace snaps_bk.Services
         public async Task<UserSettings?> GetSettingsAsync(Guid userId)
         {
             var sql = "SELECT * FROM Settings WHERE UserId = @UserId";
-            var result = await _db.QueryFirstOrDefaultAsync<UserSettings>(sql, new { UserId = userId });
-            return result;
+            return await _db.QueryFirstOrDefaultAsync<UserSettings>(sql, new { UserId = userId });
         }
 
         /// <summary>
