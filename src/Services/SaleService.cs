@@ -71,7 +71,7 @@ namespace snaps_bk.Services
         /// This path inserts each item in its own statement after the header, so a failure midway
         /// leaves a sale with only some of its items.
         /// </summary>
-        public async Task AddSaleAsync1(Sale sale)
+        public async Task AddSaleItemByItemAsync(Sale sale)
         {
             var parameters = new DynamicParameters();
             parameters.Add("p_userId", sale.UserId);
